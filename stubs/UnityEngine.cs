@@ -110,7 +110,8 @@ namespace UnityEngine
             Scenes[name]();
         }
 
-        public static void Frame()
+        /// <summary>Runs one frame; a UI press, if any, comes after Start and before Update.</summary>
+        public static void Frame(Action press = null)
         {
             frameCount++;
             realTime += FrameTime;
@@ -126,6 +127,7 @@ namespace UnityEngine
                 b.started = true;
                 Send(b, "Start");
             }
+            press?.Invoke();
             foreach (var b in behaviours.Where(b => b.started && Live(b)))
             {
                 Send(b, "Update");
@@ -335,6 +337,11 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component
         {
             return components.OfType<T>().FirstOrDefault();
+        }
+
+        public T[] GetComponents<T>() where T : Component
+        {
+            return components.OfType<T>().ToArray();
         }
 
         public T AddComponent<T>() where T : Component
