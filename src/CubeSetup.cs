@@ -18,6 +18,7 @@ public class CubeSetup : MonoBehaviour
 	{
 		Pusher = GameObject.Find("Pusher");
 		SceneManager = GameObject.Find("SceneManager");
+		CheckPlace();
 	}
 
 	void LateUpdate()
