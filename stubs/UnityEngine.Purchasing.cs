@@ -30,7 +30,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id, storeSpecificId;
-        public ProductType type;
     }
 
     public class Product
@@ -64,7 +63,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition { id = id, storeSpecificId = id, type = type });
+            products.Add(new ProductDefinition { id = id, storeSpecificId = id });
             return this;
         }
     }

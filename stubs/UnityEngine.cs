@@ -633,13 +633,11 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public readonly Shader shader;
         /// <summary>The floats set on it, by property name, for the host to read.</summary>
         public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
 
         public void SetFloat(int nameID, float value)
