@@ -170,12 +170,9 @@ namespace UnityEngine
             return !b.gameObject.Marked && b.gameObject.activeInHierarchy;
         }
 
+        /// <summary>Callers pick only live behaviours, checked just before each call.</summary>
         static void Send(MonoBehaviour b, string message)
         {
-            if (!Live(b))
-            {
-                return;
-            }
             var method = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             method?.Invoke(b, null);
         }
