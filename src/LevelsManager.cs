@@ -132,6 +132,7 @@ public class LevelsManager : MonoBehaviour
         else
         {
             CanShowAd = false;
+            StartCoroutine(WaitForNextLevel());
         }
     }
     private void HandleShowResult(ShowResult result)

@@ -191,8 +191,8 @@ public class Spawner : MonoBehaviour
                 if(Cube != null)
                 {
                     ThePrefab = BehindPrefab;
+                    return;
                 }
-                return;
             }
         }
     }

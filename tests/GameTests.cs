@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -203,8 +204,11 @@ public class GameTests
         var behind = Host.Objects.Last(g => g.name == "BlueCube").transform;
         var x = behind.position.x;
         var loser = Score.LoserPreafb.GetComponent<PrefabSetup>().Cubes;
+        var spawner = Obj("SceneManager").GetComponent<Spawner>();
+        var firstWithCubes = spawner.ScenePrefabs.First(p => p.GetComponent<PrefabSetup>().Cubes.Any(c => c != null));
         Run("click Continue");
         Assert.Equal(1, Lines("ad: rewardedVideo, Finished"));
+        Assert.Same(firstWithCubes, spawner.ThePrefab);
         Assert.Equal(x + 2, behind.position.x, 3);
         Assert.All(loser, cube => Assert.True(cube == null));
         Assert.Equal(6f, Score.DestroyedCubes);
@@ -251,6 +255,10 @@ public class GameTests
         Assert.Equal(2, PlayerPrefs.GetInt("CurrentLevel"));
         Assert.Equal(new[] { "2", "3" }, new[] { Text("Level"), Text("Next") });
         Assert.Equal(.25f, Obj("Pusher").GetComponent<MovingForward>().time);
+        typeof(UnityEngine.Advertisements.Advertisement).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        Obj("LevelManager").GetComponent<LevelsManager>().ShowRandomAd();
+        Run("frames 101");
+        Assert.Equal(3, PlayerPrefs.GetInt("CurrentLevel"));
     }
 
     [Fact]
