@@ -59,7 +59,7 @@ public class DestroyDetector : MonoBehaviour
 
 					// A blue cube scores 10 and counts as destroyed, with a brief +10 marker.
 					Scoremang.Score += 10;
-					GameObject myplusTen = Instantiate(PlusTen, DetectorHit.collider.gameObject.transform.position, PlusTen.transform.rotation) as GameObject;
+					GameObject myplusTen = Instantiate(PlusTen, DetectorHit.collider.gameObject.transform.position, PlusTen.transform.rotation);
 					Destroy(myplusTen, 0.2f);
 					Scoremang.DestroyedCubes += 1.0f;
 					Scoremang.ShowProgress();
@@ -91,9 +91,9 @@ public class DestroyDetector : MonoBehaviour
 				Scoremang.DestroyedCubes += 3;
 				GameObject[] myplusTwinty = new GameObject[3];
 				// The markers use PlusTen's rotation.
-				myplusTwinty[0] = Instantiate(PlusTwinty, StartingCircleleft.collider.gameObject.transform.position, PlusTen.transform.rotation) as GameObject;
-				myplusTwinty[1] = Instantiate(PlusTwinty, StartingCirclemid.collider.gameObject.transform.position, PlusTen.transform.rotation) as GameObject;
-				myplusTwinty[2] = Instantiate(PlusTwinty, StartingCircleRight.collider.gameObject.transform.position, PlusTen.transform.rotation) as GameObject;
+				myplusTwinty[0] = Instantiate(PlusTwinty, StartingCircleleft.collider.gameObject.transform.position, PlusTen.transform.rotation);
+				myplusTwinty[1] = Instantiate(PlusTwinty, StartingCirclemid.collider.gameObject.transform.position, PlusTen.transform.rotation);
+				myplusTwinty[2] = Instantiate(PlusTwinty, StartingCircleRight.collider.gameObject.transform.position, PlusTen.transform.rotation);
 				Destroy(myplusTwinty[0], 0.2f);
 				Destroy(myplusTwinty[1], 0.2f);
 				Destroy(myplusTwinty[2], 0.2f);
