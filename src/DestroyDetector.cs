@@ -21,7 +21,7 @@ public class DestroyDetector : MonoBehaviour
 	/// Makes the losing sound play once, even though GameOver runs every frame a red cube is
 	/// detected.
 	/// </summary>
-	bool Lost = true;
+	bool FirstLoss = true;
 
 
 	void Start()
@@ -39,9 +39,9 @@ public class DestroyDetector : MonoBehaviour
 		Debug.DrawRay(transform.position, Vector3.up);
 		Debug.DrawRay(new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.3f), Vector3.up);
 		RaycastHit DetectorHit;
-		RaycastHit StartingCircleleft;
-		RaycastHit StartingCirclemid;
-		RaycastHit StartingCircleRight;
+		RaycastHit leftHit;
+		RaycastHit midHit;
+		RaycastHit rightHit;
 		if (gameObject.tag == "Destroyer")
 		{
 			// Short-circuit: DetectorHit holds the first lane that hit, checked left, then mid,
@@ -59,17 +59,17 @@ public class DestroyDetector : MonoBehaviour
 
 					// A blue cube scores 10 and counts as destroyed, with a brief +10 marker.
 					Scoremang.Score += 10;
-					GameObject myplusTen = Instantiate(PlusTen, DetectorHit.collider.gameObject.transform.position, PlusTen.transform.rotation);
-					Destroy(myplusTen, 0.2f);
+					GameObject plusTenMarker = Instantiate(PlusTen, DetectorHit.collider.gameObject.transform.position, PlusTen.transform.rotation);
+					Destroy(plusTenMarker, 0.2f);
 					Scoremang.DestroyedCubes += 1.0f;
 					Scoremang.ShowProgress();
 				}
 				else if (DetectorHit.collider.gameObject.tag == "Red Cube")
 				{
-					if (Lost)
+					if (FirstLoss)
 					{
 						audioData.PlayOneShot(Loose);
-						Lost = false;
+						FirstLoss = false;
 					}
 					Scoremang.GameOver();
 					Scoremang.LoserPreafb = DetectorHit.collider.gameObject.GetComponent<CubeSetup>().MyPrefab;
@@ -81,22 +81,22 @@ public class DestroyDetector : MonoBehaviour
 
 			// All three lanes must hold red cubes in the same frame. A clear scores 60 (20 each)
 			// and counts 3 cubes.
-			if (Physics.Raycast(LeftRay, out StartingCircleleft, 0.5f, Cubes) && Physics.Raycast(midRay, out StartingCirclemid, 0.5f, Cubes) && Physics.Raycast(rightRay, out StartingCircleRight, 0.5f, Cubes) && StartingCircleleft.collider.gameObject.tag == "Red Cube" && StartingCirclemid.collider.gameObject.tag == "Red Cube" && StartingCircleRight.collider.gameObject.tag == "Red Cube")
+			if (Physics.Raycast(LeftRay, out leftHit, 0.5f, Cubes) && Physics.Raycast(midRay, out midHit, 0.5f, Cubes) && Physics.Raycast(rightRay, out rightHit, 0.5f, Cubes) && leftHit.collider.gameObject.tag == "Red Cube" && midHit.collider.gameObject.tag == "Red Cube" && rightHit.collider.gameObject.tag == "Red Cube")
 			{
-				Destroy(StartingCircleleft.collider.gameObject);
-				Destroy(StartingCirclemid.collider.gameObject);
-				Destroy(StartingCircleRight.collider.gameObject);
+				Destroy(leftHit.collider.gameObject);
+				Destroy(midHit.collider.gameObject);
+				Destroy(rightHit.collider.gameObject);
 
 				Scoremang.Score += 60;
 				Scoremang.DestroyedCubes += 3;
-				GameObject[] myplusTwinty = new GameObject[3];
+				GameObject[] plusTwentyMarkers = new GameObject[3];
 				// The markers use PlusTen's rotation.
-				myplusTwinty[0] = Instantiate(PlusTwinty, StartingCircleleft.collider.gameObject.transform.position, PlusTen.transform.rotation);
-				myplusTwinty[1] = Instantiate(PlusTwinty, StartingCirclemid.collider.gameObject.transform.position, PlusTen.transform.rotation);
-				myplusTwinty[2] = Instantiate(PlusTwinty, StartingCircleRight.collider.gameObject.transform.position, PlusTen.transform.rotation);
-				Destroy(myplusTwinty[0], 0.2f);
-				Destroy(myplusTwinty[1], 0.2f);
-				Destroy(myplusTwinty[2], 0.2f);
+				plusTwentyMarkers[0] = Instantiate(PlusTwinty, leftHit.collider.gameObject.transform.position, PlusTen.transform.rotation);
+				plusTwentyMarkers[1] = Instantiate(PlusTwinty, midHit.collider.gameObject.transform.position, PlusTen.transform.rotation);
+				plusTwentyMarkers[2] = Instantiate(PlusTwinty, rightHit.collider.gameObject.transform.position, PlusTen.transform.rotation);
+				Destroy(plusTwentyMarkers[0], 0.2f);
+				Destroy(plusTwentyMarkers[1], 0.2f);
+				Destroy(plusTwentyMarkers[2], 0.2f);
 				Scoremang.ShowProgress();
 
 
@@ -105,9 +105,9 @@ public class DestroyDetector : MonoBehaviour
 			}
 			// Highlighter children run in reverse lane order: child 2 is left and child 0 is
 			// right. A lane hit by a non-red cube leaves its light as it was.
-			if (Physics.Raycast(LeftRay, out StartingCircleleft, 0.5f, Cubes))
+			if (Physics.Raycast(LeftRay, out leftHit, 0.5f, Cubes))
 			{
-				if (StartingCircleleft.collider.gameObject.tag == "Red Cube")
+				if (leftHit.collider.gameObject.tag == "Red Cube")
 				{
 					Highlighter.transform.GetChild(2).GetComponent<MeshRenderer>().enabled = true;
 				}
@@ -116,9 +116,9 @@ public class DestroyDetector : MonoBehaviour
 			{
 				Highlighter.transform.GetChild(2).GetComponent<MeshRenderer>().enabled = false;
 			}
-			if (Physics.Raycast(midRay, out StartingCirclemid, 0.5f, Cubes))
+			if (Physics.Raycast(midRay, out midHit, 0.5f, Cubes))
 			{
-				if (StartingCirclemid.collider.gameObject.tag == "Red Cube")
+				if (midHit.collider.gameObject.tag == "Red Cube")
 				{
 					Highlighter.transform.GetChild(1).GetComponent<MeshRenderer>().enabled = true;
 				}
@@ -127,9 +127,9 @@ public class DestroyDetector : MonoBehaviour
 			{
 				Highlighter.transform.GetChild(1).GetComponent<MeshRenderer>().enabled = false;
 			}
-			if (Physics.Raycast(rightRay, out StartingCircleRight, 0.5f, Cubes))
+			if (Physics.Raycast(rightRay, out rightHit, 0.5f, Cubes))
 			{
-				if (StartingCircleRight.collider.gameObject.tag == "Red Cube")
+				if (rightHit.collider.gameObject.tag == "Red Cube")
 				{
 					Highlighter.transform.GetChild(0).GetComponent<MeshRenderer>().enabled = true;
 				}
