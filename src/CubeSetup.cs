@@ -34,16 +34,16 @@ public class CubeSetup : MonoBehaviour
 		// Two rays along -right start near the top and near the bottom of the mesh. Each is one
 		// Grid step (0.2) long, so contacts high or low are both seen.
 		float maxExtent = GetComponent<MeshFilter>().mesh.bounds.extents.y;
-		Vector3 newVector = new Vector3(transform.position.x, (maxExtent * transform.localScale.y) + transform.position.y, transform.position.z);
-		Vector3 newFlat = new Vector3(transform.position.x, (-maxExtent * transform.localScale.y) + 0.1f + transform.position.y, transform.position.z);
+		Vector3 topOrigin = new Vector3(transform.position.x, (maxExtent * transform.localScale.y) + transform.position.y, transform.position.z);
+		Vector3 bottomOrigin = new Vector3(transform.position.x, (-maxExtent * transform.localScale.y) + 0.1f + transform.position.y, transform.position.z);
 
-		Ray FlatRay = new Ray(newFlat, -transform.right);
-		Ray newRay = new Ray(newVector, -transform.right);
-		Debug.DrawRay(newVector, -transform.right * Grid);
-		Debug.DrawRay(newFlat, -transform.right * Grid);
+		Ray bottomRay = new Ray(bottomOrigin, -transform.right);
+		Ray topRay = new Ray(topOrigin, -transform.right);
+		Debug.DrawRay(topOrigin, -transform.right * Grid);
+		Debug.DrawRay(bottomOrigin, -transform.right * Grid);
 		RaycastHit Hit;
 
-		if (Physics.Raycast(newRay, out Hit, Grid) || Physics.Raycast(FlatRay, out Hit, Grid))
+		if (Physics.Raycast(topRay, out Hit, Grid) || Physics.Raycast(bottomRay, out Hit, Grid))
 		{
 
 			if (Hit.collider.gameObject.tag == "Gate")
