@@ -123,11 +123,11 @@ public class Spawner : MonoBehaviour
                 }
                 else
                 {
-                    float GetTotalLength = ScenePrefabs[PrevNum].GetComponent<PrefabSetup>().TotalLength;
+                    float PrevLength = ScenePrefabs[PrevNum].GetComponent<PrefabSetup>().TotalLength;
 
                     GameObject PrevParent = ScenePrefabs[PrevNum].GetComponent<PrefabSetup>().NewParent;
 
-                    parent.transform.position = new Vector3(PrevParent.transform.position.x + GetTotalLength + 1, parent.transform.position.y, parent.transform.position.z);
+                    parent.transform.position = new Vector3(PrevParent.transform.position.x + PrevLength + 1, parent.transform.position.y, parent.transform.position.z);
 
                     PrevNum = i;
                 }
@@ -156,11 +156,11 @@ public class Spawner : MonoBehaviour
                 }
                 else
                 {
-                    float GetTotalLength = ScenePrefabs[PrevNum].GetComponent<PrefabSetup>().TotalLength;
+                    float PrevLength = ScenePrefabs[PrevNum].GetComponent<PrefabSetup>().TotalLength;
 
                     GameObject PrevParent = ScenePrefabs[PrevNum].GetComponent<PrefabSetup>().NewParent;
 
-                    parent.transform.position = new Vector3(PrevParent.transform.position.x + GetTotalLength + 1, parent.transform.position.y, parent.transform.position.z);
+                    parent.transform.position = new Vector3(PrevParent.transform.position.x + PrevLength + 1, parent.transform.position.y, parent.transform.position.z);
                     
                     PrevNum = i;
                 }
@@ -172,9 +172,9 @@ public class Spawner : MonoBehaviour
 
     public void Continue()
     {
-        foreach (GameObject Sprefabs in ScenePrefabs)
+        foreach (GameObject ScenePrefab in ScenePrefabs)
         {
-                foreach (GameObject Cube in Sprefabs.GetComponent<PrefabSetup>().Cubes)
+                foreach (GameObject Cube in ScenePrefab.GetComponent<PrefabSetup>().Cubes)
             {
                 if (Cube != null)
                 {
