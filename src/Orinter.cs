@@ -8,7 +8,7 @@ public class Orinter : MonoBehaviour
 	public Camera CubesCamear;
 	public GameObject Gate;
 	public GameObject Bars;
-	bool WaitingforCamera;
+	bool GateCameraOn;
 	// Start is called before the first frame update
 	void Start()
 	{
@@ -26,15 +26,15 @@ public class Orinter : MonoBehaviour
 	/// </summary>
 	public void onPress()
 	{
-		if (!WaitingforCamera)
+		if (!GateCameraOn)
 		{
-			WaitingforCamera = true;
+			GateCameraOn = true;
 			CubesCamear.enabled = false;
 			GateCamera.enabled = true;
 		}
-		else if (WaitingforCamera)
+		else if (GateCameraOn)
 		{
-			WaitingforCamera = false;
+			GateCameraOn = false;
 			CubesCamear.enabled = true;
 			GateCamera.enabled = false;
 		}
