@@ -11,7 +11,7 @@ public class ScoreManager : MonoBehaviour
 
     public GameObject GameOverobj;
 
-    Text Text;
+    Text ScoreText;
 
     public GameObject LoadingBar;
 
@@ -50,7 +50,7 @@ public class ScoreManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        Text = ScoreObject.GetComponent<Text>();
+        ScoreText = ScoreObject.GetComponent<Text>();
 
         lvlmanager = GameObject.Find("LevelManager").GetComponent<LevelsManager>();
 
@@ -75,7 +75,7 @@ public class ScoreManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-            Text.text = Score.ToString();
+            ScoreText.text = Score.ToString();
     }
 
 
